@@ -231,7 +231,7 @@ public class CryRibbon : MonoBehaviour
 
 		for (int s = 0; s < m_parents.Count; ++s)
 		{
-			if (s >= seenCapped.Length || !seenCapped[s])
+			if (s < seenCapped.Length && !seenCapped[s])
 				m_parents[s].Dead = true;
 		}
 	}
