@@ -24,7 +24,9 @@ public static class Scene
 		fuse.FuseFire = Child(fuse.transform, "FuseFire", Vector3.zero);
 		fuse.FuseFire.SetActive(false);
 		fuse.FuseFire.AddComponent<Light>();
-		fuse.FuseFire.AddComponent<FireLightFlicker>().FlickerMin = 0.6f;
+		FireLightFlicker flicker = fuse.FuseFire.AddComponent<FireLightFlicker>();
+		flicker.FlickerMin = 0.6f;
+		flicker.FlickerSpeed = 7.3f;
 		FuseFlameIgnitor flame = fuse.FuseFire.AddComponent<FuseFlameIgnitor>();
 		flame.Owner = fuse;
 		flame.Mask = 1 << Flammable;

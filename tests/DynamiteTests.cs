@@ -12,9 +12,10 @@ public class DynamiteTests
 		Engine.Reset();
 	}
 
-	private static Damage Hit(Damage.DamageClass kind, float piercing, float thermal = 0f)
+	// A hit on the part it struck, as the game delivers it.
+	private static void Shoot(Component struck, Damage.DamageClass kind, float piercing, float thermal = 0f)
 	{
-		return new Damage { Class = kind, Dam_Piercing = piercing, Dam_TotalKinetic = piercing, Dam_Thermal = thermal };
+		((IFVRDamageable)struck).Damage(new Damage { Class = kind, Dam_Piercing = piercing, Dam_TotalKinetic = piercing, Dam_Thermal = thermal });
 	}
 
 	private static Dynamite Sensitive(string name = "stick")
@@ -46,11 +47,10 @@ public class DynamiteTests
 	public void BulletsWearToughnessDownUntilItDetonates()
 	{
 		Dynamite d = Sensitive();
-		IFVRDamageable item = d.Dynamite;
-		item.Damage(Hit(Damage.DamageClass.Projectile, 60f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 60f);
 		Assert.Equal(40f, d.ToughnessRemaining);
 		Assert.False(d.HasExploded || d.IsIgnited());
-		item.Damage(Hit(Damage.DamageClass.Projectile, 60f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 60f);
 		Assert.True(d.HasExploded);
 	}
 
@@ -58,15 +58,16 @@ public class DynamiteTests
 	public void UncountedClassesAndResistancesSpareToughness()
 	{
 		Dynamite d = Sensitive();
-		Assert.False(d.ReceiveDamage(Hit(Damage.DamageClass.Melee, 500f)));
+		Shoot(d.Dynamite, Damage.DamageClass.Melee, 500f);
 		Assert.Equal(100f, d.ToughnessRemaining);
+		Assert.True(d.IsIgnited());
 		d.Sensitivity.ResistPiercing = new Vector2(10f, 0.5f);
-		Assert.True(d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 30f)));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 30f);
 		Assert.Equal(90f, d.ToughnessRemaining);
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 5f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 5f);
 		Assert.Equal(90f, d.ToughnessRemaining);
 		d.Sensitivity.ResistPiercing = new Vector2(0f, 2f);
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 30f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 30f);
 		Assert.Equal(60f, d.ToughnessRemaining);
 	}
 
@@ -75,10 +76,10 @@ public class DynamiteTests
 	{
 		Dynamite d = Sensitive();
 		d.Dynamite.QuickbeltSlot = new GameObject("slot").AddComponent<FVRQuickBeltSlot>();
-		Assert.False(d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 150f)));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 150f);
 		Assert.Equal(100f, d.ToughnessRemaining);
 		d.Sensitivity.WorksInQuickbelt = true;
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 150f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 150f);
 		Assert.True(d.HasExploded);
 	}
 
@@ -87,7 +88,7 @@ public class DynamiteTests
 	{
 		Dynamite d = Sensitive();
 		d.Sensitivity.DelaySeconds = 0.5f;
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 150f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 150f);
 		Assert.True(d.DetonationPending);
 		Engine.Run(0.46f);
 		Assert.False(d.HasExploded);
@@ -103,9 +104,9 @@ public class DynamiteTests
 		primary.Dynamite.transform.SetParent(bundle);
 		other.Dynamite.transform.SetParent(bundle);
 		primary.DynamiteCenter = other.DynamiteCenter = bundle;
-		other.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 60f));
+		Shoot(other.Dynamite, Damage.DamageClass.Projectile, 60f);
 		Assert.Equal(40f, primary.ToughnessRemaining);
-		other.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 60f));
+		Shoot(other.Dynamite, Damage.DamageClass.Projectile, 60f);
 		Assert.True(primary.HasExploded);
 		Assert.True(other.DetonationPending);
 	}
@@ -115,11 +116,11 @@ public class DynamiteTests
 	{
 		Dynamite d = Sensitive();
 		d.HeatStartF = 0.5f;
-		((IFVRDamageable)d.Dynamite).Damage(Hit(Damage.DamageClass.Projectile, 10f, 5f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 10f, 5f);
 		Assert.Equal(0.5f, d.BurnProgress);
 		Dynamite cold = Sensitive("cold");
 		cold.Sensitivity.ThermalLightsFuse = false;
-		((IFVRDamageable)cold.Dynamite).Damage(Hit(Damage.DamageClass.Projectile, 10f, 5f));
+		Shoot(cold.Dynamite, Damage.DamageClass.Projectile, 10f, 5f);
 		Assert.False(cold.IsIgnited());
 		Assert.Equal(90f, cold.ToughnessRemaining);
 	}
@@ -128,13 +129,13 @@ public class DynamiteTests
 	public void FuseContactHitGoesToSensitivityElseLightsFromItsSegment()
 	{
 		Dynamite d = Scene.Dynamite("vanilla", Vector3.zero);
-		((IFVRDamageable)d.JointPos[2].GetComponent<DynamiteFuseContact>()).Damage(Hit(Damage.DamageClass.Abstract, 0f, 1f));
+		Shoot(d.JointPos[2].GetComponent<DynamiteFuseContact>(), Damage.DamageClass.Abstract, 0f, 1f);
 		Assert.Equal(0.5f, d.BurnProgress);
 		Dynamite s = Sensitive();
-		IFVRDamageable segment = s.JointPos[2].GetComponent<DynamiteFuseContact>();
-		segment.Damage(Hit(Damage.DamageClass.Projectile, 50f));
+		DynamiteFuseContact segment = s.JointPos[2].GetComponent<DynamiteFuseContact>();
+		Shoot(segment, Damage.DamageClass.Projectile, 50f);
 		Assert.False(s.IsIgnited());
-		segment.Damage(Hit(Damage.DamageClass.Projectile, 50f));
+		Shoot(segment, Damage.DamageClass.Projectile, 50f);
 		Assert.True(s.HasExploded);
 	}
 
@@ -143,14 +144,13 @@ public class DynamiteTests
 	{
 		Dynamite d = Scene.Dynamite("vanilla", Vector3.zero);
 		d.HeatStartF = 0.25f;
-		IFVRDamageable item = d.Dynamite;
-		item.Damage(Hit(Damage.DamageClass.Projectile, 90f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 90f);
 		Assert.False(d.IsIgnited());
 		d.Dynamite.QuickbeltSlot = new GameObject("slot").AddComponent<FVRQuickBeltSlot>();
-		item.Damage(Hit(Damage.DamageClass.Projectile, 150f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 150f);
 		Assert.False(d.IsIgnited());
 		d.Dynamite.QuickbeltSlot = null;
-		item.Damage(Hit(Damage.DamageClass.Projectile, 150f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 150f);
 		Assert.Equal(0.25f, d.BurnProgress);
 	}
 
@@ -160,10 +160,10 @@ public class DynamiteTests
 		Dynamite d = Sensitive();
 		d.Sensitivity.CookOff = true;
 		d.Sensitivity.CookOffSeconds = 2f;
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 40f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 40f);
 		Engine.Run(5f);
 		Assert.False(d.HasExploded);
-		d.ReceiveDamage(Hit(Damage.DamageClass.Projectile, 10f));
+		Shoot(d.Dynamite, Damage.DamageClass.Projectile, 10f);
 		Engine.Run(1.9f);
 		Assert.False(d.HasExploded);
 		Engine.Run(0.2f);
