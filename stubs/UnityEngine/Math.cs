@@ -51,8 +51,9 @@ namespace UnityEngine
 			y -= Floor(y);
 			int[] p = s_perm;
 			float u = Fade(x), v = Fade(y);
-			float bottom = Grad(p[p[xi] + yi], x, y) + u * (Grad(p[p[xi + 1] + yi], x - 1f, y) - Grad(p[p[xi] + yi], x, y));
-			float top = Grad(p[p[xi] + yi + 1], x, y - 1f) + u * (Grad(p[p[xi + 1] + yi + 1], x - 1f, y - 1f) - Grad(p[p[xi] + yi + 1], x, y - 1f));
+			float g00 = Grad(p[p[xi] + yi], x, y), g10 = Grad(p[p[xi + 1] + yi], x - 1f, y);
+			float g01 = Grad(p[p[xi] + yi + 1], x, y - 1f), g11 = Grad(p[p[xi + 1] + yi + 1], x - 1f, y - 1f);
+			float bottom = g00 + u * (g10 - g00), top = g01 + u * (g11 - g01);
 			return (bottom + v * (top - bottom) + 1f) * 0.5f;
 		}
 	}
