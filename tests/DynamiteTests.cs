@@ -129,6 +129,8 @@ public class DynamiteTests
 	public void FuseContactHitGoesToSensitivityElseLightsFromItsSegment()
 	{
 		Dynamite d = Scene.Dynamite("vanilla", Vector3.zero);
+		Shoot(d.JointPos[2].GetComponent<DynamiteFuseContact>(), Damage.DamageClass.Melee, 150f);
+		Assert.False(d.IsIgnited());
 		Shoot(d.JointPos[2].GetComponent<DynamiteFuseContact>(), Damage.DamageClass.Abstract, 0f, 1f);
 		Assert.Equal(0.5f, d.BurnProgress);
 		Dynamite s = Sensitive();

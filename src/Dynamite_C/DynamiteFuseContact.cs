@@ -18,7 +18,10 @@ namespace GarlaTro.Explosives
 			{
 				return;
 			}
-			d.IgniteFromHeat(this.StartF);
+			if (dam != null && dam.Dam_Thermal > 0f)
+			{
+				d.IgniteFromHeat(this.StartF);
+			}
 		}
 
 		void IFVRDamageable.Damage(Damage dam)
