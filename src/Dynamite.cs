@@ -259,10 +259,10 @@ namespace GarlaTro.Explosives
 			{
 				this.Boom();
 			}
-			int num2 = this.JointPos.Length;
-			int index = Mathf.Clamp(Mathf.FloorToInt(tick * (float)num2), 0, num2 - 1);
-			int num3 = Mathf.Clamp(Mathf.RoundToInt(tick * (float)num2), 0, num2 - 1);
-			this.FuseFire.transform.position = Vector3.Lerp(this.JointPos[index].position, this.JointPos[num3].position, tick);
+			int jointCount = this.JointPos.Length;
+			int index = Mathf.Clamp(Mathf.FloorToInt(tick * jointCount), 0, jointCount - 1);
+			int nextIndex = Mathf.Clamp(Mathf.RoundToInt(tick * jointCount), 0, jointCount - 1);
+			this.FuseFire.transform.position = Vector3.Lerp(this.JointPos[index].position, this.JointPos[nextIndex].position, tick);
 			this.FuseRend.material.SetFloat("_DissolveCutoff", tick);
 		}
 		

@@ -22,25 +22,25 @@ public class ExplosionLightFade : MonoBehaviour
 		{
 			return;
 		}
-		float num = (Time.time - this.startTime - this.Delay) / this.Lifetime;
-		if (num < 0f)
+		float life = (Time.time - this.startTime - this.Delay) / this.Lifetime;
+		if (life < 0f)
 		{
 			this.Light.intensity = 0f;
 			return;
 		}
-		if (num >= 1f)
+		if (life >= 1f)
 		{
 			this.Light.enabled = false;
 			base.enabled = false;
 			return;
 		}
-		float num2 = (this.IntensityOverLife == null) ? 1f : Mathf.Max(0f, this.IntensityOverLife.Evaluate(num));
-		float num3 = 1f;
+		float intensity = (this.IntensityOverLife == null) ? 1f : Mathf.Max(0f, this.IntensityOverLife.Evaluate(life));
+		float flicker = 1f;
 		if (this.FlickerMax > this.FlickerMin)
 		{
-			num3 = Mathf.Lerp(this.FlickerMin, this.FlickerMax, Mathf.PerlinNoise(Time.time * this.FlickerSpeed + this.noiseOffset, 0f));
+			flicker = Mathf.Lerp(this.FlickerMin, this.FlickerMax, Mathf.PerlinNoise(Time.time * this.FlickerSpeed + this.noiseOffset, 0f));
 		}
-		this.Light.intensity = this.BaseIntensity * num2 * num3;
+		this.Light.intensity = this.BaseIntensity * intensity * flicker;
 	}
 
 	public Light Light;

@@ -17,8 +17,8 @@ public class FireLightFlicker : MonoBehaviour
 		{
 			return;
 		}
-		float num = Mathf.PerlinNoise(Time.time * this.FlickerSpeed + this.noiseOffset, 0f);
-		this.Light.intensity = this.BaseIntensity * Mathf.Lerp(this.FlickerMin, this.FlickerMax, num);
+		float noise = Mathf.PerlinNoise(Time.time * this.FlickerSpeed + this.noiseOffset, 0f);
+		this.Light.intensity = this.BaseIntensity * Mathf.Lerp(this.FlickerMin, this.FlickerMax, noise);
 	}
 
 	public Light Light;
