@@ -424,8 +424,8 @@ public class CryRibbon : MonoBehaviour
 				f = info.Fraction;
 			m_fracBuf[j] = f;
 			float total = m_ownBuf[k].startLifetime;
-			float left = total - m_ownBuf[k].remainingLifetime;
-			m_ageBuf[j] = total > 1e-6f ? Mathf.Clamp01(left / total) : 1f;
+			float living = total - m_ownBuf[k].remainingLifetime;
+			m_ageBuf[j] = total > 1e-6f ? Mathf.Clamp01(living / total) : 1f;
 		}
 
 		bool hasFacing = FacingOpacity != null && FacingOpacity.length > 0;
@@ -443,9 +443,9 @@ public class CryRibbon : MonoBehaviour
 		{
 			float age01 = m_ageBuf[j];
 
-			Vector3 prev = m_posBuf[Mathf.Min(j + 1, kids - 1)];
-			Vector3 next = m_posBuf[Mathf.Max(j - 1, 0)];
-			Vector3 segDir = prev - next;
+			Vector3 next = m_posBuf[Mathf.Min(j + 1, kids - 1)];
+			Vector3 prev = m_posBuf[Mathf.Max(j - 1, 0)];
+			Vector3 segDir = next - prev;
 
 			Vector3 viewCenter = m_posBuf[j] - camPos;
 
