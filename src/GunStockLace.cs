@@ -26,14 +26,14 @@ public class GunStockLace : MonoBehaviour
 
     void FixedUpdate()
     {
-        Vector3 localVelocity = (transform.position - previousPosition); 
+        Vector3 displacement = (transform.position - previousPosition); 
         previousPosition = transform.position; 
 
         float deltaTime = Time.fixedDeltaTime; 
         Vector3 torque = Vector3.Cross(pendulumDirection.normalized, Vector3.down) * gravity / length;
-        Vector3 cascade = (localVelocity * 10f) / deltaTime; 
+        Vector3 motionTorque = (displacement * 10f) / deltaTime; 
 
-        angularVelocity += (torque + cascade) * deltaTime;
+        angularVelocity += (torque + motionTorque) * deltaTime;
         angularVelocity *= Mathf.Clamp01(1f - damping * deltaTime); 
         Quaternion rotationDelta = Quaternion.Euler(angularVelocity * deltaTime * Mathf.Rad2Deg); 
         pendulumDirection = rotationDelta * pendulumDirection; 
